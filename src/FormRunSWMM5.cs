@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using System.Threading;
-using SWIG;
 using System.Threading.Tasks;
 using System.Data.OleDb;
 using System.IO;

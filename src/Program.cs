@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using System.Xml.XPath;
 using ADOX;
 using System.Runtime.InteropServices;
-using ADODB;
 namespace RunSWMM5
 {
     /// <summary>
