@@ -1,0 +1,98 @@
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace RunSWMM5.Tests
+{
+    /// <summary>-grid: a SWMM run for the run server, over its control and report connections.</summary>
+    public class GridRunTests
+    {
+        private static ProgramRun start(string inp, int port, string duration)
+        {
+            return ProgramRun.Mono(ProgramRun.Exe, null, "-grid", inp, "127.0.0.1", port.ToString(), "3", "SWMM5_2_3", "43831", duration);
+        }
+
+        [Fact]
+        public void Run_ReportsProgressTheFullDurationAndDone()
+        {
+            string inp = SwmmRunTests.WriteInput(ProgramRun.NewFolder(), 10);
+            int port;
+            using (ProgramRun server = ProgramRun.Server(out port))
+            using (ProgramRun run = start(inp, port, "864000"))
+            {
+                run.WaitForExit();
+                server.Next(l => l == "2: closed");
+
+                Assert.Contains("1: REQ", server.Lines);
+                Assert.Contains(server.Lines, l => Regex.IsMatch(l, @"^2: 0,43201\|1,.+\|2,\d+\|3,-?\d+$"));
+                Assert.Equal(new[] { "2: 0,864000", "2: 4", "2: closed" }, server.Lines.Skip(server.Lines.Count - 3));
+            }
+        }
+
+        [Fact]
+        public void MissingInput_ReportsNotFoundThenDone()
+        {
+            string inp = Path.Combine(ProgramRun.NewFolder(), "missing.inp");
+            int port;
+            using (ProgramRun server = ProgramRun.Server(out port))
+            using (ProgramRun run = start(inp, port, "864000"))
+            {
+                run.WaitForExit();
+                server.Next(l => l == "2: closed");
+
+                string report = string.Join("\n", server.Lines.Where(l => l.StartsWith("2: ")));
+                Assert.Contains("2: 5,Input file not found (" + inp + ").", report);
+                Assert.EndsWith("4\n2: closed", report);
+            }
+        }
+
+        [Fact]
+        public void ZeroDuration_ReportsItsMessage()
+        {
+            string inp = SwmmRunTests.WriteInput(ProgramRun.NewFolder(), 10);
+            int port;
+            using (ProgramRun server = ProgramRun.Server(out port))
+            using (ProgramRun run = start(inp, port, "0"))
+            {
+                run.WaitForExit();
+
+                Assert.StartsWith("2: 5,Unable to run - Zero duration.", server.Next(l => l.StartsWith("2: 5,")));
+            }
+        }
+
+        [Fact]
+        public void Cancel_EndsTheRunWithoutDone_AndRemovesTheResults()
+        {
+            string inp = SwmmRunTests.WriteInput(ProgramRun.NewFolder(), 20 * 365);
+            int port;
+            using (ProgramRun server = ProgramRun.Server(out port))
+            using (ProgramRun run = start(inp, port, (20 * 365 * 86400).ToString()))
+            {
+                server.Next(l => l.StartsWith("2: 0,"));
+                server.Send("cancel");
+                run.WaitForExit();
+                server.Next(l => l == "2: closed");
+
+                Assert.Contains("2: Run was canceled.", server.Lines);
+                Assert.DoesNotContain(server.Lines, l => l.EndsWith("|4") || l == "2: 4");
+                Assert.False(File.Exists(Path.ChangeExtension(inp, ".rpt")));
+                Assert.False(File.Exists(Path.ChangeExtension(inp, ".out")));
+            }
+        }
+
+        [Fact]
+        public void GetError_ReadsTheFirstErrorWithItsContinuation()
+        {
+            string folder = ProgramRun.NewFolder();
+            string rpt = Path.Combine(folder, "a.rpt");
+            File.WriteAllText(rpt, "  Report\n\n  ERROR 209: missing dates:\n  START_DATE is needed.\n  ERROR 300: later\n");
+            string single = Path.Combine(folder, "b.rpt");
+            File.WriteAllText(single, "  ERROR 303: cannot open input file.\n  next\n");
+
+            Assert.Equal("ERROR 209: missing dates:<br/>  START_DATE is needed.<br/>", RunGrid.GetError(rpt, "<br/>"));
+            Assert.Equal("ERROR 303: cannot open input file.<br/>", RunGrid.GetError(single, "<br/>"));
+            Assert.Equal("", RunGrid.GetError(Path.Combine(folder, "none.rpt"), "<br/>"));
+        }
+    }
+}
