@@ -113,7 +113,7 @@ namespace RunSWMM5
                             string.Format("Error: Check {2}{0} at {1} for details."
                                 , fileName + ".rpt"
                                 , GetLocalIP()
-                                , Path.GetDirectoryName(inpPath))
+                                , Path.GetDirectoryName(inpPath) + Path.DirectorySeparatorChar)
                             ;
                         sendMsgToServer2(sendSocket, Comm_Error + "," + errMessage);
                     }

@@ -56,8 +56,11 @@ namespace RunSWMM5.Tests
             using (ProgramRun run = start(inp, port, "0"))
             {
                 run.WaitForExit();
+                server.Next(l => l == "2: closed");
 
-                Assert.StartsWith("2: 5,Unable to run - Zero duration.", server.Next(l => l.StartsWith("2: 5,")));
+                string report = string.Join("\n", server.Lines.Where(l => l.StartsWith("2: ")));
+                Assert.Contains("2: 5,Unable to run - Zero duration.", report);
+                Assert.Contains("5,Error: Check " + inp.Replace(".inp", ".rpt") + " at ", report);
             }
         }
 
