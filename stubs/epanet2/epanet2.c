@@ -129,13 +129,17 @@ int ENrunH(long *t)
     return 0;
 }
 
-/* The time to the next hydraulic period, never past the duration; 0 at the end. */
+/* Moves time to the next period: one step on, never past the duration; a step of 0 at the end. */
+static int advance(long *time, long step, long *tstep)
+{
+    *tstep = duration - *time < step ? duration - *time : step;
+    *time += *tstep;
+    return 0;
+}
+
 int ENnextH(long *tstep)
 {
-    long step = duration - hydTime < hydStep ? duration - hydTime : hydStep;
-    hydTime += step;
-    *tstep = step;
-    return 0;
+    return advance(&hydTime, hydStep, tstep);
 }
 
 int ENcloseH(void)
@@ -163,13 +167,9 @@ int ENrunQ(long *t)
     return 0;
 }
 
-/* The time to the next quality period, never past the duration; 0 at the end. */
 int ENnextQ(long *tstep)
 {
-    long step = duration - qualTime < qualStep ? duration - qualTime : qualStep;
-    qualTime += step;
-    *tstep = step;
-    return 0;
+    return advance(&qualTime, qualStep, tstep);
 }
 
 int ENcloseQ(void)
