@@ -58,8 +58,8 @@ static void printMessage(const char *buffer, ssize_t n, int64_t *cancelHandle)
     }
 }
 
-/* Sends one typed line to the child's window; returns 0 when the line is not a command. */
-static int sendLine(char *line, pid_t child, int64_t cancelHandle)
+/* Sends one typed line to the child's window; other lines are ignored. */
+static void sendLine(char *line, pid_t child, int64_t cancelHandle)
 {
     char buffer[4096 + 8];
     struct sockaddr_un address;
@@ -85,7 +85,7 @@ static int sendLine(char *line, pid_t child, int64_t cancelHandle)
     }
     else
     {
-        return 0;
+        return;
     }
     socketAddress(child, &address);
     fd = socket(AF_UNIX, SOCK_DGRAM, 0);
@@ -93,7 +93,6 @@ static int sendLine(char *line, pid_t child, int64_t cancelHandle)
     close(fd);
     if (!ok)
         printf("not sent: %s\n", line);
-    return 1;
 }
 
 int main(int argc, char **argv)

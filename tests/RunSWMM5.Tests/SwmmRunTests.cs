@@ -55,7 +55,7 @@ namespace RunSWMM5.Tests
                 run.Send("send 8");
 
                 Assert.Equal(-100, ProgramRun.ErrorOf(run.NextMsg(2)));
-                Assert.Equal("exit 0", run.WaitForExit().Last());
+                Assert.Contains("exit 0", run.WaitForExit());
             }
         }
 

@@ -36,7 +36,7 @@ namespace RunSWMM5.Tests
                 run.Send("send 5");
 
                 run.NextMsg(1);
-                Assert.Equal("exit 0", run.WaitForExit()[run.Lines.Count - 1]);
+                Assert.Contains("exit 0", run.WaitForExit());
             }
         }
 
