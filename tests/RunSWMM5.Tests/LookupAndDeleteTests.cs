@@ -3,7 +3,7 @@ using Xunit;
 
 namespace RunSWMM5.Tests
 {
-    /// <summary>-lookup's default soil tables, and -d's argument checks.</summary>
+    /// <summary>-lookup's default soil tables, -d's argument checks, and -createMDB without Jet.</summary>
     public class LookupAndDeleteTests
     {
         [Fact]
@@ -45,6 +45,18 @@ namespace RunSWMM5.Tests
                 }
                 Assert.True(File.Exists(sql));
             }
+        }
+
+        [Fact]
+        public void CreateMdb_SaysThatNoDatabaseCanBeCreatedHere()
+        {
+            string mdb = Path.Combine(ProgramRun.NewFolder(), "new.mdb");
+
+            using (ProgramRun run = ProgramRun.Mono(ProgramRun.Exe, null, "-createMDB", mdb))
+            {
+                Assert.Contains(run.WaitForExit(), l => l.Contains("no Jet engine"));
+            }
+            Assert.False(File.Exists(mdb));
         }
     }
 }
