@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -13,55 +14,54 @@ namespace RunSWMM5.Tests
             return ProgramRun.Mono(ProgramRun.Exe, null, "-grid", inp, "127.0.0.1", port.ToString(), "3", "SWMM5_2_3", "43831", duration);
         }
 
-        [Fact]
-        public void Run_ReportsProgressTheFullDurationAndDone()
+        /// <summary>Runs to the end against a new server, and returns what the server printed.</summary>
+        private static List<string> runToEnd(string inp, string duration)
         {
-            string inp = SwmmRunTests.WriteInput(ProgramRun.NewFolder(), 10);
             int port;
             using (ProgramRun server = ProgramRun.Server(out port))
-            using (ProgramRun run = start(inp, port, "864000"))
+            using (ProgramRun run = start(inp, port, duration))
             {
                 run.WaitForExit();
                 server.Next(l => l == "2: closed");
-
-                Assert.Contains("1: REQ", server.Lines);
-                Assert.Contains(server.Lines, l => Regex.IsMatch(l, @"^2: 0,43201\|1,.+\|2,\d+\|3,-?\d+$"));
-                Assert.Equal(new[] { "2: 0,864000", "2: 4", "2: closed" }, server.Lines.Skip(server.Lines.Count - 3));
+                return server.Lines;
             }
+        }
+
+        private static string reportConnection(List<string> lines)
+        {
+            return string.Join("\n", lines.Where(l => l.StartsWith("2: ")));
+        }
+
+        [Fact]
+        public void Run_ReportsProgressTheFullDurationAndDone()
+        {
+            List<string> lines = runToEnd(SwmmRunTests.WriteInput(ProgramRun.NewFolder(), 10), "864000");
+
+            Assert.Contains("1: REQ", lines);
+            Assert.Contains(lines, l => Regex.IsMatch(l, @"^2: 0,43201\|1,.+\|2,\d+\|3,-?\d+$"));
+            Assert.Equal(new[] { "2: 0,864000", "2: 4", "2: closed" }, lines.Skip(lines.Count - 3));
         }
 
         [Fact]
         public void MissingInput_ReportsNotFoundThenDone()
         {
             string inp = Path.Combine(ProgramRun.NewFolder(), "missing.inp");
-            int port;
-            using (ProgramRun server = ProgramRun.Server(out port))
-            using (ProgramRun run = start(inp, port, "864000"))
-            {
-                run.WaitForExit();
-                server.Next(l => l == "2: closed");
 
-                string report = string.Join("\n", server.Lines.Where(l => l.StartsWith("2: ")));
-                Assert.Contains("2: 5,Input file not found (" + inp + ").", report);
-                Assert.EndsWith("4\n2: closed", report);
-            }
+            string report = reportConnection(runToEnd(inp, "864000"));
+
+            Assert.Contains("2: 5,Input file not found (" + inp + ").", report);
+            Assert.EndsWith("4\n2: closed", report);
         }
 
         [Fact]
         public void ZeroDuration_ReportsItsMessage()
         {
             string inp = SwmmRunTests.WriteInput(ProgramRun.NewFolder(), 10);
-            int port;
-            using (ProgramRun server = ProgramRun.Server(out port))
-            using (ProgramRun run = start(inp, port, "0"))
-            {
-                run.WaitForExit();
-                server.Next(l => l == "2: closed");
 
-                string report = string.Join("\n", server.Lines.Where(l => l.StartsWith("2: ")));
-                Assert.Contains("2: 5,Unable to run - Zero duration.", report);
-                Assert.Contains("5,Error: Check " + inp.Replace(".inp", ".rpt") + " at ", report);
-            }
+            string report = reportConnection(runToEnd(inp, "0"));
+
+            Assert.Contains("2: 5,Unable to run - Zero duration.", report);
+            Assert.Contains("5,Error: Check " + inp.Replace(".inp", ".rpt") + " at ", report);
         }
 
         [Fact]
