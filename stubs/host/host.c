@@ -18,6 +18,7 @@
 #include <sys/un.h>
 #include <sys/wait.h>
 #include <unistd.h>
+#include "../user32/address.h"
 
 /* FormRunSWMM5.Data, as .NET lays it out: 56 bytes. */
 typedef struct
@@ -30,15 +31,6 @@ typedef struct
     int64_t CancelHandle;
     int32_t ScenarioIndex;
 } Data;
-
-static void socketAddress(long long id, struct sockaddr_un *address)
-{
-    const char *temp = getenv("TMPDIR");
-    memset(address, 0, sizeof *address);
-    address->sun_family = AF_UNIX;
-    snprintf(address->sun_path, sizeof address->sun_path, "%s/user32-%lld",
-             temp && *temp ? temp : "/tmp", id);
-}
 
 static void printMessage(const char *buffer, ssize_t n, int64_t *cancelHandle)
 {

@@ -15,6 +15,7 @@
 #include <sys/socket.h>
 #include <sys/un.h>
 #include <unistd.h>
+#include "address.h"
 
 #define WM_COPYDATA 0x004A
 #define MAX_DATAGRAM 65536
@@ -27,16 +28,6 @@ typedef struct
 } COPYDATASTRUCT;
 
 static char ownPath[108];
-
-/* The socket address of window or process id. */
-static void socketAddress(int64_t id, struct sockaddr_un *address)
-{
-    const char *temp = getenv("TMPDIR");
-    memset(address, 0, sizeof *address);
-    address->sun_family = AF_UNIX;
-    snprintf(address->sun_path, sizeof address->sun_path, "%s/user32-%lld",
-             temp && *temp ? temp : "/tmp", (long long)id);
-}
 
 intptr_t SendMessage(intptr_t hWnd, int msg, intptr_t wParam, intptr_t lParam)
 {
