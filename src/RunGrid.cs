@@ -82,7 +82,7 @@ namespace RunSWMM5
 
             EstablishConnection();
 
-            // `connected` reflects only the most recent socket connect, so a failed send
+            // `connected` reflects only the most recent socket connect attempt, so a failed send
             // connection means no run.
             if (connected)
             {
@@ -297,9 +297,8 @@ namespace RunSWMM5
             double totalDays = (DurationInSeconds / SecondsInOneDay);
             double remainDays = totalDays - time;
             // Remaining wall-clock time is projected from the rate so far. For example, 30 s for
-            // 0.5 day with 1.5 days left gives 90 s. The first update can have time 0, which makes
-            // the division non-finite.
-            int rm = (int)(ts.TotalSeconds / time * remainDays);
+            // 0.5 day with 1.5 days left gives 90 s. With time 0 there is no rate, and 0 is sent.
+            int rm = time > 0 ? (int)(ts.TotalSeconds / time * remainDays) : 0;
             strSecondsElapsed += break1 + Comm_RemainTime + "," + rm.ToString();
 
             secureSend2(sendSocket, strSecondsElapsed);
@@ -472,6 +471,8 @@ namespace RunSWMM5
         private Socket ConnectSocket()
         {
             Socket sock = null;
+            // Cleared first, so a connect that throws leaves `connected` false.
+            connected = false;
             sock = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             sock.Connect(IPAddress.Parse(serverAddress), port);
             connected = sock.Connected;

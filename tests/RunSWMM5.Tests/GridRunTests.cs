@@ -1,6 +1,9 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -62,6 +65,29 @@ namespace RunSWMM5.Tests
 
             Assert.Contains("2: 5,Unable to run - Zero duration.", report);
             Assert.Contains("5,Error: Check " + inp.Replace(".inp", ".rpt") + " at ", report);
+        }
+
+        [Fact]
+        public void RefusedReportConnection_RunsNothing()
+        {
+            string inp = SwmmRunTests.WriteInput(ProgramRun.NewFolder(), 10);
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            using (ProgramRun run = start(inp, ((IPEndPoint)listener.LocalEndpoint).Port, "864000"))
+            using (Socket control = listener.AcceptSocket())
+            {
+                // The control connection is answered up to REQ; the report connection is refused.
+                listener.Stop();
+                byte[] buffer = new byte[256];
+                control.Send(Encoding.ASCII.GetBytes("hello"));
+                control.Receive(buffer);
+                control.Send(Encoding.ASCII.GetBytes("ack"));
+                control.Receive(buffer);
+                control.Send(Encoding.ASCII.GetBytes("ack"));
+                run.WaitForExit();
+            }
+
+            Assert.False(File.Exists(Path.ChangeExtension(inp, ".rpt")));
         }
 
         [Fact]
