@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Xml;
 using System.Data.OleDb;
 using System.IO;
+using System.Globalization;
 
 namespace RunSWMM5
 {
@@ -190,7 +191,10 @@ namespace RunSWMM5
         /// <param name="bmp">  The bitmap. </param>
         internal void UpdateExtentThumbnail(Image bmp)
         {
-            // The image is stored and written straight to disk as PNG, under the .thm name.
+            // The image is stored and written straight to disk as PNG, under the .thm name. The
+            // image it replaces is released first, so a file it was loaded from can be written.
+            if (Thumbnail != bmp)
+                Dispose();
             Thumbnail = bmp;
             SaveThumbnail();
         }
@@ -209,12 +213,11 @@ namespace RunSWMM5
             {
                 string path = GetIconPath();
 
+                // The image is released first, so a file it was loaded from is no longer locked.
+                Dispose();
+
                 if (File.Exists(path))
                     File.Delete(path);
-
-                // Deleting the file comes first. If File.Delete throws, the catch swallows the
-                // error and the image is not disposed.
-                Dispose();
             }
             catch { }
         }
@@ -234,8 +237,9 @@ namespace RunSWMM5
         public string ToSaveString()
         {
             // The format is the name, a tab, then XMax, XMin, YMax, YMin and EPSG. This is the
-            // same order that ParseLine reads back.
-            return string.Format("{4}\t{0},{1},{2},{3},{5}", extent.XMax, extent.XMin, extent.YMax, extent.YMin, Name, EPSG);
+            // same order that ParseLine reads back. Numbers are written with a decimal point
+            // whatever the culture, so they never collide with the comma separator.
+            return string.Format(CultureInfo.InvariantCulture, "{4}\t{0},{1},{2},{3},{5}", extent.XMax, extent.XMin, extent.YMax, extent.YMin, Name, EPSG);
         }
 
         /// <summary>   Returns a string that represents the current object. </summary>
@@ -270,14 +274,14 @@ namespace RunSWMM5
                 // code, and anything after it is ignored.
                 if (values.Length >= 4)
                 {
-                    ext.XMax = Convert.ToDouble(values[0]);
-                    ext.XMin = Convert.ToDouble(values[1]);
-                    ext.YMax = Convert.ToDouble(values[2]);
-                    ext.YMin = Convert.ToDouble(values[3]);
+                    ext.XMax = Convert.ToDouble(values[0], CultureInfo.InvariantCulture);
+                    ext.XMin = Convert.ToDouble(values[1], CultureInfo.InvariantCulture);
+                    ext.YMax = Convert.ToDouble(values[2], CultureInfo.InvariantCulture);
+                    ext.YMin = Convert.ToDouble(values[3], CultureInfo.InvariantCulture);
                     //epsg is optional, but always written
                     if (values.Length > 4)
                     {
-                        EPSG = mapEPSG = Convert.ToInt32(values[4]);
+                        EPSG = mapEPSG = Convert.ToInt32(values[4], CultureInfo.InvariantCulture);
                     }
                     else
                         EPSG = mapEPSG = 0;

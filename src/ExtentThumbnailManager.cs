@@ -233,12 +233,10 @@ namespace RunSWMM5
                 // Only byte array values are decoded. A DBNull value or other content gives null.
                 if (o != null && o is byte[])
                 {
-                    // Disposing the stream after Image.FromStream can make later use of the image
-                    // fail, because GDI+ may keep reading from the stream.
-                    using (System.IO.MemoryStream ms = new System.IO.MemoryStream((byte[])o))
-                    {
-                        img = Image.FromStream(ms);
-                    }
+                    // The stream is left open, because GDI+ keeps reading from it for as long as
+                    // the image is used.
+                    System.IO.MemoryStream ms = new System.IO.MemoryStream((byte[])o);
+                    img = Image.FromStream(ms);
                 }
             }
             catch { }

@@ -52,8 +52,8 @@ namespace RunSWMM5
         {
             FileThumbnailManager manager = getManager(isPOI);
             manager.Open();
-            // A new entry changes the index, so the index is saved only when one was added. An
-            // image for an existing entry is only rewritten on disk.
+            // The index is saved when an entry was added, or when an existing entry's time was
+            // brought up to date with its file.
             manager.UpdateThumbnail(filePath, img);
 
             if (manager.HasChanged)

@@ -183,6 +183,12 @@ namespace RunSWMM5
                     thm = createThumbnail(filePath);
                     HasChanged = true;
                 }
+                else
+                {
+                    // The stored time follows the changed file, so the new icon counts as current.
+                    thm.CreateTime = File.GetLastWriteTime(filePath).ToOADate();
+                    HasChanged = true;
+                }
 
                 filePath = thm.GetIconPath();
                 thumbnailImage.Save(filePath, ImageFormat.Png);
@@ -321,6 +327,7 @@ namespace RunSWMM5
                     if (img != null)
                     {
                         img.Save(thm.GetIconPath(), ImageFormat.Png);
+                        img.Dispose();
                         this.Thumbnails.Add(thm);
                     }
 

@@ -1,4 +1,6 @@
 using System;
+using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -63,6 +65,48 @@ namespace RunSWMM5.Tests
             Assert.Equal(original.OrigExtent, parsed.OrigExtent);
             Assert.False(parsed.ParseLine("\t1,2,3,4"));
             Assert.False(parsed.ParseLine("name\t1,2,3"));
+
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                Assert.True(parsed.ParseLine(original.ToSaveString()));
+                Assert.Equal(original.OrigExtent, parsed.OrigExtent);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void UpdateExtentThumbnail_ReleasesTheImageItReplaces()
+        {
+            Environment.SetEnvironmentVariable("APPDATA", ProgramRun.NewFolder() + "/");
+            ExtentThumbnail thumbnail = new ExtentThumbnail(extent(0, 1, 0, 1), 0, new ExtentThumbnailManager()) { ID = 1 };
+            Image replaced = thumbnail.Thumbnail = new Bitmap(4, 4);
+
+            thumbnail.UpdateExtentThumbnail(new Bitmap(8, 8));
+
+            Assert.Throws<ArgumentException>(() => replaced.Width);
+            Assert.Equal(8, thumbnail.Thumbnail.Width);
+        }
+
+        [Fact]
+        public void UpdateThumbnail_StoresTheTimeOfAFileThatChanged()
+        {
+            Environment.SetEnvironmentVariable("APPDATA", ProgramRun.NewFolder() + "/");
+            string model = Path.Combine(ProgramRun.NewFolder(), "layer.shp");
+            File.WriteAllText(model, "a");
+            File.SetLastWriteTime(model, DateTime.Now.AddDays(-2));
+            FileThumbnail.UpdateThumbnail(model, new Bitmap(4, 4), false);
+
+            File.SetLastWriteTime(model, DateTime.Now);
+            FileThumbnail.UpdateThumbnail(model, new Bitmap(4, 4), false);
+
+            string index = Path.Combine(FileThumbnailManager.GetLayerThumbnailManager().GetFolder(), "thumbnails.xml");
+            XElement entry = XDocument.Load(index).Root.Element("thumbnail");
+            Assert.Equal(File.GetLastWriteTime(model).ToOADate().ToString(), (string)entry.Attribute("time"));
         }
     }
 }
