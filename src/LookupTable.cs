@@ -123,11 +123,20 @@ namespace RunSWMM5
                 List<string> tablelist = getLookupTables(oleConn);
                 foreach (string item in tablelist)
                 {
-                    convertOneTable(oleConn, item);
+                    // A table that fails is reported and skipped, so the others are still converted.
+                    try
+                    {
+                        convertOneTable(oleConn, item);
+                    }
+                    catch (Exception eT)
+                    {
+                        Console.Write(eT.ToString());
+                    }
                 }
             }
-            catch
+            catch (Exception eC)
             {
+                Console.Write(eC.ToString());
                 return;
             }
             finally
