@@ -433,8 +433,13 @@ namespace RunSWMM5
                 return error;
             }
 
-            // Initialize hyd analysis
-            InitH();
+            // Initialize hyd analysis; a failure is returned as the cause
+            error = InitH();
+            if (error > 100)
+            {
+                CloseH();
+                return error;
+            }
 
             // Analyze hydraulics over simulation time
             do
@@ -501,8 +506,13 @@ namespace RunSWMM5
                 return error;
             }
 
-            // Initialize quality analysis
-            InitQ();
+            // Initialize quality analysis; a failure is returned as the cause
+            error = InitQ();
+            if (error > 100)
+            {
+                CloseQ();
+                return error;
+            }
 
             // Analyze water quality over simulation time
             do

@@ -498,7 +498,6 @@ namespace RunSWMM5
                 else if (diff.TotalSeconds > 1)
                 {
                     last = now;
-                    LastUpdate++;
                     sendProgress(elapsedTimeTemp);
                 }
             }
