@@ -115,7 +115,7 @@ namespace RunSWMM5
                                 , GetLocalIP()
                                 , Path.GetDirectoryName(inpPath) + Path.DirectorySeparatorChar)
                             ;
-                        sendMsgToServer2(sendSocket, Comm_Error + "," + errMessage);
+                        sendMsgToServer(sendSocket, Comm_Error + "," + errMessage);
                     }
 
                     // After a failure the server still needs a done signal. The short timeout
@@ -124,7 +124,7 @@ namespace RunSWMM5
                     if (err != 0 && err != Run_Canceled)
                     {
                         sendSocket.ReceiveTimeout = 2000;
-                        secureSend2(sendSocket, Comm_Done);
+                        secureSend(sendSocket, Comm_Done);
                     }
 
                     sendSocket.Shutdown(SocketShutdown.Both);
@@ -166,14 +166,13 @@ namespace RunSWMM5
             {
                 if (!File.Exists(inpPath))
                 {
-                    string message = inpPath;
-                    sendMsgToServer2(sendSocket, Comm_Error + "," + string.Format("Input file not found ({0}).", message));
+                    sendMsgToServer(sendSocket, Comm_Error + "," + string.Format("Input file not found ({0}).", inpPath));
                     return File_Not_Exist;
                 }
 
                 if (DurationInSeconds == 0)
                 {
-                    sendMsgToServer2(sendSocket, "5,Unable to run - Zero duration.  \r\nPlease check the option section in the input file.");
+                    sendMsgToServer(sendSocket, Comm_Error + ",Unable to run - Zero duration.  \r\nPlease check the option section in the input file.");
                     return -1;
                 }
 
@@ -242,8 +241,8 @@ namespace RunSWMM5
                     if (err == 0)
                     {
                         string UpdateMessageEnd = Comm_Progress + "," + DurationInSeconds.ToString();
-                        secureSend2(sendSocket, UpdateMessageEnd);
-                        secureSend2(sendSocket, Comm_Done);
+                        secureSend(sendSocket, UpdateMessageEnd);
+                        secureSend(sendSocket, Comm_Done);
                     }
                     else if (err == Run_Canceled)
                     {
@@ -254,7 +253,7 @@ namespace RunSWMM5
             }
             catch (Exception e)
             {
-                sendMsgToServer2(sendSocket, Comm_Error + "," + e.Message);
+                sendMsgToServer(sendSocket, Comm_Error + "," + e.Message);
                 err = -1;
             }
 
@@ -267,7 +266,7 @@ namespace RunSWMM5
         /// </summary>
         private void UpdateProgressDisplay(double time)
         {
-            double days = time * SecondsInOneDay;
+            double seconds = time * SecondsInOneDay;
 
             int progressInSeconds;
 
@@ -279,7 +278,7 @@ namespace RunSWMM5
 
             if (DurationInSeconds > 0)
             {
-                progressInSeconds = (int)days;
+                progressInSeconds = (int)seconds;
                 strSecondsElapsed = Comm_Progress + "," + progressInSeconds.ToString();
             }
 
@@ -301,7 +300,7 @@ namespace RunSWMM5
             int rm = time > 0 ? (int)(ts.TotalSeconds / time * remainDays) : 0;
             strSecondsElapsed += break1 + Comm_RemainTime + "," + rm.ToString();
 
-            secureSend2(sendSocket, strSecondsElapsed);
+            secureSend(sendSocket, strSecondsElapsed);
         }
 
         private bool deleteFiles(string rptPath, string outPath)
@@ -313,8 +312,8 @@ namespace RunSWMM5
             }
             catch (Exception e)
             {
-                string message = "5, Error: " + e.Message;
-                sendMsgToServer2(sendSocket, message);
+                string message = Comm_Error + ", Error: " + e.Message;
+                sendMsgToServer(sendSocket, message);
                 return false;
             }
 
@@ -336,12 +335,12 @@ namespace RunSWMM5
                 // another one is waiting server's ack 'REQ'
                 ReceiveFromServer(receiveSock);
 
-                secureSend2(receiveSock, scenarioIndex.ToString());
+                secureSend(receiveSock, scenarioIndex.ToString());
 
                 // send local IP address
-                secureSend2(receiveSock, RunGrid.GetLocalIP());
+                secureSend(receiveSock, RunGrid.GetLocalIP());
 
-                sendMsgToServer2(receiveSock, RunGrid.REQ);
+                sendMsgToServer(receiveSock, RunGrid.REQ);
 
                 listenner = new Thread(Listening);
                 listenner.Name = "listener";
@@ -384,7 +383,7 @@ namespace RunSWMM5
                 }
 
                 stopRun = true;
-                sendMsgToServer2(sendSocket, "Run was canceled.");
+                sendMsgToServer(sendSocket, "Run was canceled.");
                 return;
             }
         }
@@ -420,10 +419,10 @@ namespace RunSWMM5
                 // another one is waiting server's ack 'REQ'
                 ReceiveFromServer(sendSocket);
 
-                secureSend2(sendSocket, scenarioIndex.ToString());
+                secureSend(sendSocket, scenarioIndex.ToString());
 
                 // send local IP address
-                secureSend2(sendSocket, RunGrid.GetLocalIP());
+                secureSend(sendSocket, RunGrid.GetLocalIP());
             }
             catch (Exception e)
             {
@@ -435,9 +434,9 @@ namespace RunSWMM5
         /// Each message is acknowledged by the server. A receive timeout or socket error makes this
         /// return false; a reply of any content counts as acknowledged.
         /// </summary>
-        private bool secureSend2(Socket sendSocket, string msg)
+        private bool secureSend(Socket sendSocket, string msg)
         {
-            sendMsgToServer2(sendSocket, msg);
+            sendMsgToServer(sendSocket, msg);
             try
             {
                 ReceiveFromServer(sendSocket);
@@ -454,7 +453,7 @@ namespace RunSWMM5
         /// <summary>
         /// Any send failure clears keepalive. No exception reaches the caller.
         /// </summary>
-        private void sendMsgToServer2(Socket sendSocket, string msg)
+        private void sendMsgToServer(Socket sendSocket, string msg)
         {
             try
             {
@@ -510,23 +509,23 @@ namespace RunSWMM5
             {
                 if (File.Exists(rptPath))
                 {
-                    string error1;
+                    string line;
                     StreamReader sr = new StreamReader(rptPath, Encoding.Default);
                     using (sr)
                     {
                         while (!sr.EndOfStream)
                         {
-                            error1 = sr.ReadLine();
-                            if (!string.IsNullOrEmpty(error1))
+                            line = sr.ReadLine();
+                            if (!string.IsNullOrEmpty(line))
                             {
-                                error1 = error1.Trim();
-                                if (error1.StartsWith("ERROR "))
+                                line = line.Trim();
+                                if (line.StartsWith("ERROR "))
                                 {
-                                    error = error1;
-                                    if (error1.EndsWith(":"))
+                                    error = line;
+                                    if (line.EndsWith(":"))
                                     {
-                                        error1 = sr.ReadLine();
-                                        error += lineBreak + error1;
+                                        line = sr.ReadLine();
+                                        error += lineBreak + line;
                                     }
 
                                     error += lineBreak;
