@@ -139,7 +139,7 @@ namespace RunSWMM5
             int width = Convert.ToInt32(param[2]);
             int height = Convert.ToInt32(param[3]);
             resizePCSWMM = Convert.ToBoolean(param[4]);
-            browser.Navigate(param[5].ToString());
+            browser.Navigate(param[5]);
             // Sends message code 6 with this window's handle so the host can message this form,
             // for example with the closeAll command.
             sendCancel(this.Handle);
@@ -151,11 +151,11 @@ namespace RunSWMM5
             // On Windows 10 the window is shifted left by 7 px and grown by 7 px in height and 14
             // px in width, making up for the invisible resize border. For example, 800x600 becomes
             // 814x607 at x = -7.
-            const int sixAndquater = 7;
+            const int borderWidth = 7;
             WindowState = FormWindowState.Normal;
             if (isWin10)
             {
-                Location = new Point(-sixAndquater, 0);
+                Location = new Point(-borderWidth, 0);
             }
             else
             {
@@ -163,18 +163,18 @@ namespace RunSWMM5
             }
             if (isWin10)
             {
-                height += sixAndquater;
-                width += sixAndquater * 2;
+                height += borderWidth;
+                width += borderWidth * 2;
             }
             
             Size = new Size(width, height);
         }
-        private void sendCancel(IntPtr intPtr)
+        private void sendCancel(IntPtr handle)
         {
             FormRunSWMM5.SendData(new FormRunSWMM5.Data
             {
-                Msg = 6,
-                CancelHandle = (long)intPtr,
+                Msg = FormRunSWMM5.Msg_CancelHandle,
+                CancelHandle = (long)handle,
             }, handlePCSWMM);
         }
         private void sendResizeMainform()
@@ -275,7 +275,7 @@ namespace RunSWMM5
         }
         private void mainFormRestore()
         {
-            FormRunSWMM5.SendData(new FormRunSWMM5.Data { Msg = 4}, handlePCSWMM);
+            FormRunSWMM5.SendData(new FormRunSWMM5.Data { Msg = restore}, handlePCSWMM);
         }
         #endregion
 
@@ -298,7 +298,7 @@ namespace RunSWMM5
         /// </summary>
         internal static int GetCode(Uri Url)
         {
-            int x = -1;
+            int code = -1;
             try
             {
                 string query = Url.GetComponents(UriComponents.Query, UriFormat.SafeUnescaped);
@@ -306,14 +306,14 @@ namespace RunSWMM5
                 NameValueCollection queryNVC = HttpUtility.ParseQueryString(query);
                 if (queryNVC[para] != null)
                 {
-                    x = Convert.ToInt32(queryNVC[para]);
+                    code = Convert.ToInt32(queryNVC[para]);
                 }
             }
             catch (Exception eO)
             {
                 Console.Write(eO.ToString());
             }
-            return x;
+            return code;
         }
         
         #endregion

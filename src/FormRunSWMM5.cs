@@ -16,7 +16,7 @@ namespace RunSWMM5
     /// </summary>
     class FormRunSWMM5 : Form
     {
-        public delegate IntPtr GetHandleBarCallback();
+        public delegate IntPtr GetHandleCallback();
         internal const int WM_COPYDATA = 0x004A;
         private const int Msg_Progress = 1;
         private const int Msg_Err = 2;
@@ -365,7 +365,7 @@ namespace RunSWMM5
         {
             if (this.InvokeRequired)
             {
-                GetHandleBarCallback d = new GetHandleBarCallback(getHandle);
+                GetHandleCallback d = new GetHandleCallback(getHandle);
                 return (IntPtr)Invoke(d, null);
 
             }
@@ -391,7 +391,7 @@ namespace RunSWMM5
             LastUpdate = 0;
             threshold = 0;
             lastValue = 0;
-            last = DateTime.Now; ;
+            last = DateTime.Now;
 
 
             try
@@ -562,21 +562,21 @@ namespace RunSWMM5
             }
         }
 
-        private void sendCancel(IntPtr intPtr)
+        private void sendCancel(IntPtr handle)
         {
             Data dataToSend = new Data();
             dataToSend.Msg = Msg_CancelHandle;
-            dataToSend.CancelHandle = (long)intPtr;
+            dataToSend.CancelHandle = (long)handle;
             dataToSend.ScenarioIndex = scenarioIndex;
             sendData(dataToSend);
 
         }
 
-        private void sendBalance(float ErrRunoff, int msg)
+        private void sendBalance(float balanceError, int msg)
         {
             Data dataToSend = new Data();
             dataToSend.Msg = msg;
-            dataToSend.Error2 = ErrRunoff;
+            dataToSend.Error2 = balanceError;
             dataToSend.ScenarioIndex = scenarioIndex;
             sendData(dataToSend);
         }
@@ -591,10 +591,10 @@ namespace RunSWMM5
 
         }
 
-        private void sendProgress(object elapsedTime)
+        private void sendProgress(double elapsedTime)
         {
             Data dataToSend = new Data();
-            dataToSend.EllapseTime = (double)elapsedTime;
+            dataToSend.EllapseTime = elapsedTime;
             dataToSend.Now = DateTime.Now.ToOADate();
             dataToSend.Msg = Msg_Progress;
             dataToSend.ScenarioIndex = scenarioIndex;
@@ -636,9 +636,9 @@ namespace RunSWMM5
 
             IntPtr dataBuffPointer = IntPtrAlloc(dataToSend);
 
-            int getTotalNumberOfAvailableBytes = Marshal.SizeOf(dataToSend);
+            int size = Marshal.SizeOf(dataToSend);
 
-            return GetDataPointer(dataBuffPointer, getTotalNumberOfAvailableBytes);
+            return GetDataPointer(dataBuffPointer, size);
 
         }
 
@@ -660,9 +660,9 @@ namespace RunSWMM5
         {
             IntPtr dataBuffPointer = IntPtrAlloc(dataToSend);
 
-            int getTotalNumberOfAvailableBytes = Marshal.SizeOf(dataToSend);
+            int size = Marshal.SizeOf(dataToSend);
 
-            IntPtr dataPointer = GetDataPointer(dataBuffPointer, getTotalNumberOfAvailableBytes);
+            IntPtr dataPointer = GetDataPointer(dataBuffPointer, size);
 
             SendMessage(windowHandle, dataPointer);
 
