@@ -15,7 +15,7 @@ namespace RunSWMM5
         /// <summary>
         /// Constant for converting time in seconds to days.
         /// </summary>
-        public const long SecondsInOneDay = (long)24 * 60 * 60;
+        public const long SecondsInOneDay = 24 * 60 * 60;
 
         /// <summary>
         /// Versions map to the index order of supportedEPANET, so enum values and array order must
@@ -40,9 +40,9 @@ namespace RunSWMM5
             EPANETVersion = currentVersion;
         }
 
-        public EPANETFns(VEPANET CurrentVersion, int scenarioIndex)
+        public EPANETFns(VEPANET currentVersion, int scenarioIndex)
         {
-            this.EPANETVersion = CurrentVersion;
+            this.EPANETVersion = currentVersion;
             this.ScenarioIndex = scenarioIndex;
         }
 

@@ -106,7 +106,7 @@ namespace RunSWMM5
         {
             // An ID of -1 means no valid ID was read. The check below accepts only positive IDs.
             int id = -1;
-            string name = null, epsg_str;
+            string name = null;
             TGIS_Extent ext = new TGIS_Extent();
             int epsg = 0;
 

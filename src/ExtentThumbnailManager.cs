@@ -85,7 +85,7 @@ namespace RunSWMM5
 
             // The folder always ends with a backslash, so callers can add file names directly.
             if (!dir.EndsWith(BACK_SLASH))
-                dir += "\\";
+                dir += BACK_SLASH;
             dir += "PCSWMM\\";
 
             if (!Directory.Exists(dir))

@@ -46,14 +46,14 @@ namespace RunSWMM5
                 }
                 else if (args[0] == "-lookup")
                 {
-                    LookupTable lookpTable = new LookupTable();
+                    LookupTable lookupTable = new LookupTable();
                     // The unpack parameters are optional; with any other count the conversion
                     // still runs, just without them.
                     if (args.Length == 3)
                     {
-                        lookpTable.SetParamForUnpackage(args[1], args[2]);
+                        lookupTable.SetParamForUnpackage(args[1], args[2]);
                     }
-                    lookpTable.ConvertLookupTables();
+                    lookupTable.ConvertLookupTables();
                 }
                 else if (args[0] == "-createMDB")
                 {
