@@ -181,14 +181,13 @@ namespace RunSWMM5
                 if (thm == null)
                 {
                     thm = createThumbnail(filePath);
-                    HasChanged = true;
                 }
                 else
                 {
                     // The stored time follows the changed file, so the new icon counts as current.
                     thm.CreateTime = File.GetLastWriteTime(filePath).ToOADate();
-                    HasChanged = true;
                 }
+                HasChanged = true;
 
                 filePath = thm.GetIconPath();
                 thumbnailImage.Save(filePath, ImageFormat.Png);
